@@ -112,6 +112,7 @@ namespace RadioConnectionManager.Models
                 m_viewmodel.AGCThresholdBB = slc.AGCThreshold;
                 m_viewmodel.AGCModeB = slc.AGCMode;
                 m_viewmodel.BandB = slc.Panadapter.Band;
+                m_viewmodel.RxAntB = slc.RXAnt;
 
                 // Invoke blocks until the UI thread has run the block, so the brushes are created
                 // on the UI thread that owns the bound buttons. Plain values such as band and
@@ -438,7 +439,7 @@ namespace RadioConnectionManager.Models
                     {
                         if (s.IsTransmitSlice)
                         {
-
+                            fTxFrequency = s.Freq;
                         }
                     }
                 }
