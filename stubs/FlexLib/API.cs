@@ -28,7 +28,6 @@ namespace Flex.Smoothlake.FlexLib
         /// </summary>
         public static void Init()
         {
-            if (m_discoveryTimer != null) return;
             m_discoveryTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
             m_discoveryTimer.Tick += Discover;
             m_discoveryTimer.Start();
@@ -37,7 +36,6 @@ namespace Flex.Smoothlake.FlexLib
         public static void CloseSession()
         {
             m_discoveryTimer?.Stop();
-            m_discoveryTimer = null;
             foreach (Radio radio in m_radios.Values.Where(r => r.Connected))
             {
                 radio.Disconnect();
@@ -73,8 +71,7 @@ namespace Flex.Smoothlake.FlexLib
 
         /// <summary>
         /// Splits radios.txt into its radio and slice lines, each as its key=value words; lines
-        /// without a serial are skipped. A missing file holds no radio; false when the file
-        /// cannot be read just now.
+        /// without a serial are skipped. False when the file cannot be read.
         /// </summary>
         internal static bool ReadRadiosFile(out List<Dictionary<string, string>> radios, out List<Dictionary<string, string>> slices)
         {
@@ -84,7 +81,7 @@ namespace Flex.Smoothlake.FlexLib
             string[] text;
             try
             {
-                text = File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+                text = File.ReadAllLines(path);
             }
             catch (IOException)
             {
