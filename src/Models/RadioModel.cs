@@ -56,10 +56,12 @@ namespace RadioConnectionManager.Models
         /// <summary>
         /// Handlers are attached before Connect so that slices the radio reports while connecting
         /// are caught; they are detached again on failure so a later retry does not attach them a
-        /// second time.
+        /// second time. With no radio set there is nothing to connect.
         /// </summary>
         public void ConnectRadio()
         {
+            if (m_radio == null) return;
+
             m_radio.SliceAdded += SliceAddedEventHandler;
             m_radio.SliceRemoved += SliceRemovedEventHandler;
 
