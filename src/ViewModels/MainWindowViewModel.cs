@@ -293,7 +293,7 @@ namespace RadioConnectionManager.ViewModels
 			set
 			{
 				int val = value;
-				// Input is clamped to 0..100 before scaling. Out-of-range values are not rejected.
+				// Input is clamped to 0..100. Out-of-range values are not rejected.
 				if (val > 100)
 				{
 					val = 100;
@@ -302,10 +302,6 @@ namespace RadioConnectionManager.ViewModels
 				{
 					val = 0;
 				}
-				// Scales the clamped 0..100 input by 1.5 with integer division, so the stored
-				// value runs 0..150. For example, 55 becomes 82 and 100 becomes 150. A later read
-				// returns the scaled number, not the one that was set.
-				val = (val * 3) / 2;
 
 				if (m_agc_threshold != val)
 				{
@@ -326,8 +322,8 @@ namespace RadioConnectionManager.ViewModels
 			}
 			set
 			{
-				// Clamped to 0..100 but, unlike AGCThresholdA, not scaled, so the stored value
-				// equals the clamped input.
+				// Clamped to 0..100 in the same way as AGCThresholdA, so the stored value equals the
+				// clamped input.
 				int val = value;
 				if (val > 100)
 				{
@@ -366,9 +362,6 @@ namespace RadioConnectionManager.ViewModels
 				{
 					val = 0;
 				}
-				// Uses the same 1.5 scaling as AGCThresholdA, so B also stores 0..150 for a 0..100
-				// input.
-				val = (val * 3) / 2;
 
 				if (n_agc_threshold != val)
 				{
@@ -389,7 +382,7 @@ namespace RadioConnectionManager.ViewModels
 			}
 			set
 			{
-				// Clamped to 0..100 with no scaling, in the same way as AGCThresholdAA.
+				// Clamped to 0..100 in the same way as AGCThresholdAA.
 				int val = value;
 				if (val > 100)
 				{
