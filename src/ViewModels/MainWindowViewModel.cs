@@ -13,7 +13,7 @@ namespace RadioConnectionManager.ViewModels
 {
 	public class MainWindowViewModel : ObservableObject
 	{
-		#region Dog
+		#region Radio Discovery
 
 		/// <summary>
 		/// Backing list for RadioModelList. Adds and removes go through lock(this) in the discovery
