@@ -210,12 +210,12 @@ namespace RadioConnectionManager.ViewModels
 
 		}
 
-		private AGCMode m_agc_mode;
-		private AGCMode n_agc_mode;
-		private int m_agc_threshold;
-		private int a_agc_threshold;
-		private int n_agc_threshold;
-		private int b_agc_threshold;
+		private AGCMode m_agcModeA;
+		private AGCMode m_agcModeB;
+		private int m_agcThresholdA;
+		private int m_agcThresholdAA;
+		private int m_agcThresholdB;
+		private int m_agcThresholdBB;
 		private string m_bandA;
 		private string m_bandB;
 		private string m_station;
@@ -255,13 +255,13 @@ namespace RadioConnectionManager.ViewModels
 		{
 			get
 			{
-				return m_agc_mode;
+				return m_agcModeA;
 			}
 			set
 			{
-				if (m_agc_mode != value)
+				if (m_agcModeA != value)
 				{
-					m_agc_mode = value;
+					m_agcModeA = value;
 
 					RaisePropertyChanged("AGCModeA");
 				}
@@ -272,13 +272,13 @@ namespace RadioConnectionManager.ViewModels
 		{
 			get
 			{
-				return n_agc_mode;
+				return m_agcModeB;
 			}
 			set
 			{
-				if (n_agc_mode != value)
+				if (m_agcModeB != value)
 				{
-					n_agc_mode = value;
+					m_agcModeB = value;
 
 					RaisePropertyChanged("AGCModeB");
 				}
@@ -288,7 +288,7 @@ namespace RadioConnectionManager.ViewModels
 		{
 			get
 			{
-				return m_agc_threshold;
+				return m_agcThresholdA;
 			}
 			set
 			{
@@ -303,9 +303,9 @@ namespace RadioConnectionManager.ViewModels
 					val = 0;
 				}
 
-				if (m_agc_threshold != val)
+				if (m_agcThresholdA != val)
 				{
-					m_agc_threshold = val;
+					m_agcThresholdA = val;
 
 					RaisePropertyChanged("AGCThresholdA");
 				}
@@ -318,7 +318,7 @@ namespace RadioConnectionManager.ViewModels
 		{
 			get
 			{
-				return a_agc_threshold;
+				return m_agcThresholdAA;
 			}
 			set
 			{
@@ -334,9 +334,9 @@ namespace RadioConnectionManager.ViewModels
 					val = 0;
 				}
 
-				if (a_agc_threshold != val)
+				if (m_agcThresholdAA != val)
 				{
-					a_agc_threshold = val;
+					m_agcThresholdAA = val;
 
 					RaisePropertyChanged("AGCThresholdAA");
 				}
@@ -349,7 +349,7 @@ namespace RadioConnectionManager.ViewModels
 		{
 			get
 			{
-				return n_agc_threshold;
+				return m_agcThresholdB;
 			}
 			set
 			{
@@ -363,9 +363,9 @@ namespace RadioConnectionManager.ViewModels
 					val = 0;
 				}
 
-				if (n_agc_threshold != val)
+				if (m_agcThresholdB != val)
 				{
-					n_agc_threshold = val;
+					m_agcThresholdB = val;
 
 					RaisePropertyChanged("AGCThresholdB");
 				}
@@ -378,7 +378,7 @@ namespace RadioConnectionManager.ViewModels
 		{
 			get
 			{
-				return b_agc_threshold;
+				return m_agcThresholdBB;
 			}
 			set
 			{
@@ -393,9 +393,9 @@ namespace RadioConnectionManager.ViewModels
 					val = 0;
 				}
 
-				if (b_agc_threshold != val)
+				if (m_agcThresholdBB != val)
 				{
-					b_agc_threshold = val;
+					m_agcThresholdBB = val;
 
 					RaisePropertyChanged("AGCThresholdBB");
 				}
