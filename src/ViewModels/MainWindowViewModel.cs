@@ -117,8 +117,6 @@ namespace RadioConnectionManager.ViewModels
 				{
 					_headphoneMute = value;
 
-					// Converts the mute flag to 0 or 1.
-					byte val = Convert.ToByte(_headphoneMute);
 					RaisePropertyChanged("HeadphoneMute");
 				}
 			}
