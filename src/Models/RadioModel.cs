@@ -119,7 +119,7 @@ namespace RadioConnectionManager.Models
                 // Invoke blocks until the UI thread has run the block, so the brushes are created
                 // on the UI thread that owns the bound buttons. Plain values such as band and
                 // threshold are set before this call, on the calling thread.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
 
                     // Only the active slice recolours the two slice buttons; an inactive slice
@@ -159,7 +159,7 @@ namespace RadioConnectionManager.Models
                     {
                         m_viewmodel.XVTBColor = new SolidColorBrush(Colors.LightSteelBlue);
                     }
-                }));
+                });
             }
             if (slc.Index == 0) // slice A
             {
@@ -169,7 +169,7 @@ namespace RadioConnectionManager.Models
                 m_viewmodel.BandA = slc.Panadapter.Band;
                 m_viewmodel.AGCModeA = slc.AGCMode;
                     
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (slc.Active)
                     {
@@ -220,7 +220,7 @@ namespace RadioConnectionManager.Models
                     {
                         m_viewmodel.XVTAColor = new SolidColorBrush(Colors.LightSteelBlue);
                     }
-                }));
+                });
 
             }
         }
@@ -243,25 +243,25 @@ namespace RadioConnectionManager.Models
             if (slc.Index == 0) m_viewmodel.RxAnt = "   ";
             if (slc.Index == 0) 
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     m_viewmodel.RX1Color = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.RX2Color = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.RXAColor = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.RXBColor = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.XVTAColor = new SolidColorBrush(Colors.FloralWhite);
-                }));
+                });
             }
             if (slc.Index == 1) 
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     m_viewmodel.RX1BColor = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.RX2BColor = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.RXABColor = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.RXBBColor = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.XVTBColor = new SolidColorBrush(Colors.FloralWhite);
-                }));
+                });
             }
         }
 
@@ -305,7 +305,7 @@ namespace RadioConnectionManager.Models
             {
                 // The reset and the highlighting run in a single dispatcher call, so the UI thread
                 // never renders the buttons between the two steps.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     m_viewmodel.GainButton0Color = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.GainButton1Color = new SolidColorBrush(Colors.FloralWhite);
@@ -348,24 +348,24 @@ namespace RadioConnectionManager.Models
                         m_viewmodel.XVTAColor = new SolidColorBrush(Colors.LightSteelBlue);
                     }
                 }
-                    ));
+                    );
                 // Slice button colours change only when this slice is active; a slice that becomes
                 // inactive does not recolour them itself.
                 if (slice.Active)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         m_viewmodel.SliceAButtonColor = new SolidColorBrush(Colors.LemonChiffon);
                         m_viewmodel.SliceBButtonColor = new SolidColorBrush(Colors.FloralWhite);
                     }
-                     ));
+                     );
                 }
 
             }
             // Slice B uses the same gain mapping as slice A but its own set of antenna buttons.
             if (slice.Index == 1)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     m_viewmodel.GainButton0Color = new SolidColorBrush(Colors.FloralWhite);
                     m_viewmodel.GainButton1Color = new SolidColorBrush(Colors.FloralWhite);
@@ -407,17 +407,17 @@ namespace RadioConnectionManager.Models
                     {
                         m_viewmodel.XVTBColor = new SolidColorBrush(Colors.LightSteelBlue);
                     }
-            }));
+            });
                 // Making slice B active sets B highlighted and A plain, which mirrors the slice A
                 // branch.
                 if (slice.Active)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         m_viewmodel.SliceBButtonColor = new SolidColorBrush(Colors.LemonChiffon);
                         m_viewmodel.SliceAButtonColor = new SolidColorBrush(Colors.FloralWhite);
                     }
-                     ));
+                     );
                 }
             }
         }
@@ -455,7 +455,7 @@ namespace RadioConnectionManager.Models
         /// </summary>
         public void DisconnectRadio()
         {
-            m_viewmodel.Nickname = $"    *** Radio Disconnected ***    ";
+            m_viewmodel.Nickname = "    *** Radio Disconnected ***    ";
             m_radio?.Disconnect();
         }
 
@@ -466,7 +466,7 @@ namespace RadioConnectionManager.Models
         public override string ToString()
         {
             if (m_radio != null) return m_radio.IP?.ToString() + "\r\n" + m_radio.Model + " " + m_radio.Nickname;
-            else return $"RADIO NOT FOUND:";
+            else return "RADIO NOT FOUND:";
         }
 
         #endregion
