@@ -65,7 +65,7 @@ namespace RadioConnectionManager.Models
             m_radio.SliceAdded += SliceAddedEventHandler;
             m_radio.SliceRemoved += SliceRemovedEventHandler;
 
-            if (m_radio != null && m_radio.Connect())
+            if (m_radio.Connect())
             {
                 ViewModel.IsRadioConnected = true;
             }
